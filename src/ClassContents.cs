@@ -5,7 +5,7 @@ using System;
 /// loaded as one record.
 /// </summary>
 [Serializable]
-public class ClassContents
+public partial class ClassContents
 {
     public string idClass;
     public string contentJson;

@@ -6,7 +6,7 @@ public class GamePage : MonoBehaviour
 {
     private Animator thisAnime;
 
-    private GeneralScript.GroupColors groupthis;
+    private MenuController.ColorGroup groupthis;
     public Image circle;
     public ParticleSystem particles;
 
@@ -44,7 +44,7 @@ public class GamePage : MonoBehaviour
     /// <summary>
     /// Assumes the first two Text children are name then description, in hierarchy order.
     /// </summary>
-    public void fakeStart(GeneralScript.GroupColors colors)
+    public void fakeStart(MenuController.ColorGroup colors)
     {
         Text[] ts = GetComponentsInChildren<Text>();
         Debug.Log(tagGame);

@@ -8,6 +8,12 @@ public class Menu_CreateItens : MonoBehaviour
     public GameObject objModel;
     public List<Sprite> sprites;
     public CanvasGroup thisCG;
+
+    void Start()
+    {
+        StartCoroutine(CreateItens());
+    }
+
     /// <summary>
     /// After 0.75 s, spawns a 6×6 grid (-200 to 200 in steps of 80) of 36 items, one every 0.025 s.
     /// Each item gets up to ±16 of jitter, a random sprite and a whole-degree rotation from 0 to

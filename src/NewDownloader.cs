@@ -29,8 +29,7 @@ public class BypassCertificateHandler : CertificateHandler
 /// <summary>
 /// One cached entry; Json.NET writes gameCache as a Base64 string.
 /// </summary>
-[Serializable]
-public struct ClassContents 
+public partial class ClassContents 
 {
     public string nome_ID;
     public byte[] gameCache;

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class QuestionsController : MonoBehaviour
+{
+    public static int QAcertos;
+    public static int QTotal;
+}

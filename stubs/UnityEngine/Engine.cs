@@ -306,7 +306,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath => Engine.PersistentDataPath;
+        public static string persistentDataPath => Directory.CreateDirectory(Engine.PersistentDataPath).FullName;
         public static string productName => "Program";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static void Quit() => Engine.QuitRequested = true;

@@ -23,6 +23,7 @@ public static class Host
         started = true;
         Portal.Start();
         Scenes.Register();
+        Engine.RegisterScene(9, () => { });
         Engine.ResourceFolders.Add(Path.Combine(Here(), "data/Resources"));
     }
 
@@ -31,6 +32,12 @@ public static class Host
         Start();
         Engine.LoadScene(0);
         Assert.True(Engine.RunUntil(() => GameObject.Find("ControlAnime").GetComponent<Animator>().GetBool("start")));
+    }
+
+    public static void EmptyScene()
+    {
+        Start();
+        Engine.LoadScene(9);
     }
 
     public static void Lesson()

@@ -103,7 +103,7 @@ namespace UnityEngine
             {
                 frameCount++;
                 time += Step;
-                if (requests > 0) Thread.Sleep(1);
+                if (requests > 0 || context.operations > 0) Thread.Sleep(1);
                 foreach (MonoBehaviour b in Behaviours().Where(b => b.awoken && !b.started))
                 {
                     b.started = true;

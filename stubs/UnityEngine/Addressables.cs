@@ -20,7 +20,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         internal Operation operation;
         public AsyncOperationStatus Status => operation.status;
-        public object Result => operation.result;
         public bool IsDone => true;
         public float PercentComplete => 1;
     }
@@ -38,10 +37,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
 namespace UnityEngine.ResourceManagement.ResourceLocations
 {
-    public interface IResourceLocation
-    {
-        string PrimaryKey { get; }
-    }
+    public interface IResourceLocation { }
 }
 
 namespace UnityEngine.AddressableAssets
@@ -54,13 +50,12 @@ namespace UnityEngine.AddressableAssets
             internal long bytes;
             internal string[] labels;
             internal int loads;
-            public string PrimaryKey { get; internal set; }
         }
 
         internal static readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>();
 
         static List<Entry> Matching(string key) =>
-            entries.Where(e => e.Key == key || e.Value.labels.Contains(key)).Select(e => { e.Value.PrimaryKey = e.Key; return e.Value; }).ToList();
+            entries.Where(e => e.Key == key || e.Value.labels.Contains(key)).Select(e => e.Value).ToList();
 
         static AsyncOperationHandle<T> Done<T>(bool succeeded, object result) =>
             new AsyncOperationHandle<T> { operation = new Operation { status = succeeded ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed, result = result } };

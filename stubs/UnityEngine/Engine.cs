@@ -302,7 +302,7 @@ namespace UnityEngine
         public static int GetInt(string key) => values.TryGetValue(key, out object v) && v is int i ? i : 0;
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, Android, IPhonePlayer }
+    public enum RuntimePlatform { LinuxPlayer, Android }
 
     public static class Application
     {

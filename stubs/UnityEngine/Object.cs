@@ -43,13 +43,6 @@ namespace UnityEngine
                     object value = f.GetValue(target);
                     if (value is Object o && map.TryGetValue(o, out Object inside))
                         f.SetValue(target, inside);
-                    else if (value is IList list && value.GetType().IsGenericType)
-                    {
-                        IList copy = (IList)Activator.CreateInstance(value.GetType());
-                        foreach (object item in list)
-                            copy.Add(item is Object io && map.TryGetValue(io, out Object ii) ? ii : item);
-                        f.SetValue(target, copy);
-                    }
                 }
         }
 
@@ -127,7 +120,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

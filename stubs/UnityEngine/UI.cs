@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine, not the engine itself: the UI components, scene loading, and the
 // namespaces that the scripts only name with `using`.
-using System.Linq;
-
 namespace UnityEngine.UI
 {
     public class Text : Component

@@ -58,11 +58,13 @@ namespace UnityEngine
         /// <summary>Takes an object and its children out of the scene, as a prefab that Instantiate copies.</summary>
         public static GameObject MakePrefab(GameObject root)
         {
-            foreach (GameObject o in root.Tree().Concat(root.transform.children.SelectMany(c => c.gameObject.Tree())).Distinct())
+            void Detach(GameObject o)
             {
                 o.inScene = false;
                 objects.Remove(o);
+                foreach (Transform child in o.transform.children) Detach(child.gameObject);
             }
+            Detach(root);
             root.transform.parent = null;
             return root;
         }

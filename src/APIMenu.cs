@@ -35,7 +35,7 @@ public class APIMenu : MonoBehaviour
     private UnityWebRequest Post(string api, WWWForm form)
     {
         UnityWebRequest request = UnityWebRequest.Post(ReadingFile.route + api, form);
-        request.certificateHandler = new BypassCertificateHandler();
+        request.certificateHandler = new BypassCertificateHandler { host = request.uri.Host };
         return request;
     }
 

@@ -57,7 +57,7 @@ public class GeneralScript : MonoBehaviour
 
         using (UnityWebRequest request = UnityWebRequest.Post(ReadingFile.route + "/api/users/itensaluno", form))
         {
-            request.certificateHandler = new BypassCertificateHandler();
+            request.certificateHandler = new BypassCertificateHandler { host = request.uri.Host };
             yield return request.SendWebRequest();
 
             if (request.error != null)

@@ -8,17 +8,18 @@ using UnityEngine.Networking;
 
 /// <summary>
 /// Accepts a server certificate only if a chain can be built for it with default X509Chain
-/// settings; any parsing error rejects it.
+/// settings and it is issued for host; any parsing error rejects it.
 /// </summary>
 public class BypassCertificateHandler : CertificateHandler
 {
+  public string host;
   protected override bool ValidateCertificate(byte[] certificateData) 
   {
     try
     {
       X509Certificate2 certificate = new X509Certificate2(certificateData);
       X509Chain chain = new X509Chain();
-      return chain.Build(certificate);
+      return chain.Build(certificate) && certificate.MatchesHostname(host);
     }
     catch (Exception)
     {

@@ -136,9 +136,9 @@ public class MenuTests
     }
 
     [Fact]
-    public void CertificateCheckAcceptsThePortalAndRefusesAnUntrustedOne()
+    public void CertificateCheckAcceptsThePortalAndRefusesAnUntrustedOneOrAnotherHost()
     {
-        var check = new CertificateCheck();
+        var check = new CertificateCheck { host = "lessons-portal.example" };
         byte[] portal = X509Certificate2.CreateFromPem(File.ReadAllText(Path.Combine(Host.Here(), "../stubs/LessonsPortal/cert/portal.crt"))).RawData;
         using RSA key = RSA.Create(2048);
         var request = new CertificateRequest("CN=lessons-portal.example", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
@@ -147,6 +147,7 @@ public class MenuTests
         Assert.True(check.Check(portal));
         Assert.False(check.Check(untrusted));
         Assert.False(check.Check(new byte[] { 1, 2, 3 }));
+        Assert.False(new CertificateCheck { host = "localhost" }.Check(portal));
     }
 
     /// <summary>Changes the portal's robots for one test and puts them back.</summary>

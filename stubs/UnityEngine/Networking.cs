@@ -91,6 +91,8 @@ namespace UnityEngine.Networking
         /// <summary>Null on success.</summary>
         public string error { get; private set; }
 
+        public Uri uri => new Uri(url);
+
         public static UnityWebRequest Post(string url, WWWForm form) => new UnityWebRequest { url = url, form = form };
 
         public void SetRequestHeader(string name, string value) => headers.Add(new KeyValuePair<string, string>(name, value));

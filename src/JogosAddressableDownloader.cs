@@ -65,7 +65,7 @@ public static class JogosAddressableDownloader
 
     /// <summary>
     /// A missing label counts as success, with progress 1 and onSuccess, so games without extra
-    /// content can go on.
+    /// content can go on; a failed label query goes to onError alone.
     /// </summary>
     public static IEnumerator DownloadGameIfExists(
         string tagGame,
@@ -76,9 +76,13 @@ public static class JogosAddressableDownloader
     {
         string gameLabel = GetLabelFromTag(tagGame);
         bool labelExists = false;
+        bool labelFailed = false;
 
         // The nested coroutine finishes before labelExists is read.
-        yield return ValidateLabel(gameLabel, exists => labelExists = exists, onError);
+        yield return ValidateLabel(gameLabel, exists => labelExists = exists, error => { labelFailed = true; onError?.Invoke(error); });
+
+        if (labelFailed)
+            yield break;
 
         if (!labelExists)
         {

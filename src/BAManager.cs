@@ -34,6 +34,7 @@ public class BAManager : MonoBehaviour
             // loadedObject is set only after the download finishes, never by the time
             // LoadFromInternet returns.
             loadedObject = remoteAS.LoadAsset<GameObject>(aN);
+            remoteAS.Unload(false);
         }
     }
 }

@@ -33,7 +33,7 @@ public class ScriptTests
     }
 
     [Fact]
-    public void AssetBundleFromAUrlGivesTheNamedAssetAndAnErrorWithoutABundle()
+    public void AssetBundleFromAUrlGivesTheNamedAssetAgainAndAnErrorWithoutABundle()
     {
         Host.EmptyScene();
         string bundle = Path.GetTempFileName(), page = Path.GetTempFileName();
@@ -46,6 +46,10 @@ public class ScriptTests
         Assert.Null(manager.loadedObject);
         Assert.True(Engine.RunUntil(() => manager.loadedObject != null, 500));
         Assert.Equal("Cubo", manager.loadedObject.name);
+
+        manager.loadedObject = null;
+        manager.LoadFromInternet(0, "Cubo");
+        Assert.True(Engine.RunUntil(() => manager.loadedObject != null, 500));
 
         manager.loadedObject = null;
         manager.LoadFromInternet(1, "Cubo");

@@ -49,16 +49,22 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    /// <summary>A plain bundle: the text "UnityFS" and then the names of the assets it holds, a line each.</summary>
+    /// <summary>A plain bundle: the text "UnityFS" and then the names of the assets it holds, a line each.
+    /// As in the engine, the same bundle can't load again until it is unloaded.</summary>
     public class AssetBundle : Object
     {
+        static readonly HashSet<string> loaded = new HashSet<string>();
+        string file;
         string[] names;
 
         internal static AssetBundle From(byte[] bytes)
         {
-            string[] lines = bytes == null ? new string[0] : Encoding.UTF8.GetString(bytes).Split('\n').Select(l => l.Trim()).ToArray();
-            return lines.FirstOrDefault() == "UnityFS" ? new AssetBundle { names = lines.Skip(1).ToArray() } : null;
+            string file = bytes == null ? "" : Encoding.UTF8.GetString(bytes);
+            string[] lines = file.Split('\n').Select(l => l.Trim()).ToArray();
+            return lines[0] == "UnityFS" && loaded.Add(file) ? new AssetBundle { file = file, names = lines.Skip(1).ToArray() } : null;
         }
+
+        public void Unload(bool unloadAllLoadedObjects) => loaded.Remove(file);
 
         public T LoadAsset<T>(string name) where T : Object =>
             names.Contains(name) && typeof(T) == typeof(GameObject) ? (T)(Object)Engine.MakePrefab(new GameObject(name)) : null;

@@ -13,9 +13,10 @@ public class AudioPlay : MonoBehaviour
     public string[] texts;
     public Image slotimagem;
     public Sprite[] images;
+    Coroutine sequence;
     void Start()
     {
-        StartCoroutine(playAudioSequentially());
+        sequence = StartCoroutine(playAudioSequentially());
 
     }
     /// <summary>
@@ -44,7 +45,8 @@ public class AudioPlay : MonoBehaviour
     }
     public void ButtonAction()
     {
-        StartCoroutine(playAudioSequentially());
+        StopCoroutine(sequence);
+        sequence = StartCoroutine(playAudioSequentially());
 
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 public class ScriptTests
 {
     [Fact]
-    public void NarrationPlaysEachClipWithItsTextAndSpriteAndPlaysAgain()
+    public void NarrationPlaysEachClipWithItsTextAndSpriteAndPlaysAgainFromTheStart()
     {
         Host.EmptyScene();
         GameObject narrator = new GameObject("Narrador");
@@ -30,6 +30,13 @@ public class ScriptTests
         play.ButtonAction();
         Engine.RunFrames(1);
         Assert.Equal("Olá", play.text.text);
+
+        Engine.RunFrames(2);
+        play.ButtonAction();
+        Engine.RunFrames(7);
+        Assert.Equal("Tchau", play.text.text);
+        Engine.RunFrames(6);
+        Assert.False(play.audioSource.isPlaying);
     }
 
     [Fact]

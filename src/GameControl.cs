@@ -178,7 +178,9 @@ public class GameControl : MonoBehaviour
     void CreateWaitScene()
     {
         // Scaled by 20 so the dark overlay covers the whole canvas.
-        GameObject image = Instantiate(new GameObject(), originalCanvas.transform);
+        GameObject template = new GameObject();
+        GameObject image = Instantiate(template, originalCanvas.transform);
+        Destroy(template);
         Image i = image.AddComponent<Image>();
         i.color = new Color(0, 0, 0, 0.75f);
         image.transform.localScale = new Vector3(20, 20, 20);

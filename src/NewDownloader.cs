@@ -78,12 +78,11 @@ public class CacheController : MonoBehaviour
     /// </summary>
     public List<ClassContents> LoadCache(string filePath)
     {
-        FileStream file = File.Open(path + "/" +  filePath, FileMode.Open);
+        using FileStream file = File.Open(path + "/" +  filePath, FileMode.Open);
 
         StreamReader reader = new StreamReader(file);
         List<ClassContents> info = JsonConvert.DeserializeObject<List<ClassContents>>(reader.ReadToEnd());
 
-        file.Close();
         return info;
     }
 

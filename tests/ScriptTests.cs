@@ -179,8 +179,8 @@ public class ScriptTests
     {
         Host.EmptyScene();
         GameObject prefab = Engine.MakePrefab(new GameObject("Quadrado"));
-        cRIARqUADRADO three = new GameObject("Tres").AddComponent<cRIARqUADRADO>();
-        cRIARqUADRADO none = new GameObject("Nenhum").AddComponent<cRIARqUADRADO>();
+        CriarQuadrado three = new GameObject("Tres").AddComponent<CriarQuadrado>();
+        CriarQuadrado none = new GameObject("Nenhum").AddComponent<CriarQuadrado>();
         (three.prefab, three.allign, three.NumerosQuadrados) = (prefab, new GameObject("Grade").transform, 3);
         (none.prefab, none.allign, none.NumerosQuadrados) = (prefab, new GameObject("Vazia").transform, 0);
 

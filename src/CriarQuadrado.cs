@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class cRIARqUADRADO : MonoBehaviour
+public class CriarQuadrado : MonoBehaviour
 {
 
     [SerializeField]public List<teste> testes;

@@ -33,8 +33,7 @@ public class EndingClassControl : MonoBehaviour
 
         yield return new WaitForSecondsRealtime(10f);
 
-        GeneralScript general = GeneralScript.instance;
-        general.EndClass();
+        GeneralScript.instance.EndClass();
     }
 
     public void SetParticles()

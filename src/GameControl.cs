@@ -203,8 +203,7 @@ public class GameControl : MonoBehaviour
         // Fades in at 0.1 volume per second, reaching the 0.1 cap in about 1 s.
         while (musicPlayer.volume < 0.1f)
         {
-            float time = Time.deltaTime * (0.1f);
-            musicPlayer.volume += time;
+            musicPlayer.volume += Time.deltaTime * 0.1f;
 
             yield return new WaitForEndOfFrame();
         }
@@ -219,8 +218,7 @@ public class GameControl : MonoBehaviour
             // Fades out at 0.25 per second, so from 0.1 it takes about 0.4 s.
             while (musicPlayer.volume > 0f)
             {
-                float time = Time.deltaTime * (0.25f);
-                musicPlayer.volume -= time;
+                musicPlayer.volume -= Time.deltaTime * 0.25f;
 
                 yield return new WaitForEndOfFrame();
             }

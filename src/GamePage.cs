@@ -68,9 +68,7 @@ public class GamePage : MonoBehaviour
 
     public void StartGame()
     {
-        GameControl instance = GameObject.Find("GameControl").GetComponent<GameControl>();
-
-        instance.StartGame(tagGame);
+        GameObject.Find("GameControl").GetComponent<GameControl>().StartGame(tagGame);
     }
 
     public void EndGame(bool won)
